@@ -57,7 +57,7 @@ public class EnemyBehaviorController : MonoBehaviour
     /* Initial setup.
      * Gets own transform and component references.
      */
-    void Start()
+    void Awake()
     {
         myTransform = transform;
         myRigidbody = rigidbody;
