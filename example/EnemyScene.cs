@@ -23,7 +23,7 @@ public class EnemyScene
     public SmoothLookAt lookAt;
     public int playerLevel = 5;
 
-    public EnemyScene(EnemyBehaviorController.BehaveType behavior, EnemyBehaviorController.EnemyType type, int freeDamageTexts = 2)
+    public EnemyScene(EnemyBehaviorController.BehaveType behavior, EnemyBehaviorController.EnemyType type)
     {
         Engine.NewScene();
 
@@ -34,8 +34,8 @@ public class EnemyScene
         player = playerObject.AddComponent<PlayerController>();
         playerObject.SetActive(true);
 
-        damageTexts = new HUDText[freeDamageTexts];
-        for (int i = 0; i < freeDamageTexts; i++)
+        damageTexts = new HUDText[2];
+        for (int i = 0; i < damageTexts.Length; i++)
         {
             GameObject text = Inactive("DamageText");
             damageTexts[i] = text.AddComponent<HUDText>();

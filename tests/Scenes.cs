@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static EnemyBehaviorController;
@@ -11,10 +12,23 @@ public static class Scenes
 {
     public static EnemyScene Spawned(BehaveType behavior = BehaveType.Aggressive, EnemyType type = EnemyType.fighter)
     {
-        UnityEngine.Random.seed = 7;
+        UnityEngine.Random.seed = 1;
         EnemyScene scene = new EnemyScene(behavior, type);
         scene.Spawn();
         return scene;
+    }
+
+    public static T Get<T>(object target, string field)
+    {
+        return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
+    }
+
+    /* A trigger the enemy's perimeter meets, such as a wall or a water edge. */
+    public static Collider Tagged(string tag)
+    {
+        GameObject edge = new GameObject(tag);
+        edge.tag = tag;
+        return edge.AddComponent<BoxCollider>();
     }
 
     /* Plays frames until the condition holds, for at most the given time. */
