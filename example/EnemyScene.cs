@@ -121,9 +121,14 @@ public class EnemyScene
         aggressive.UpdateStatsForLevel(playerLevel);
     }
 
+    public static FieldInfo Field(object target, string field)
+    {
+        return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+    }
+
     public static void Set(object target, string field, object value)
     {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+        Field(target, field).SetValue(target, value);
     }
 
     private static GameObject Inactive(string name)

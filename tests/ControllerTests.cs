@@ -5,14 +5,6 @@ using static Scenes;
 
 public class ControllerTests
 {
-    private static EnemyScene Provoked(BehaveType behavior)
-    {
-        EnemyScene scene = Spawned(behavior);
-        EnemyScene.Set(scene.controller, "chanceToReact", 1.0f);
-        scene.controller.PerimeterBreach(scene.playerCollider);
-        return scene;
-    }
-
     [Fact]
     public void SpawnShowsOneBodyWithItsMaterialAndCatNameAndLeavesTheDen()
     {
@@ -53,7 +45,9 @@ public class ControllerTests
     [Fact]
     public void BreachMakesAnEvasiveEnemyFlee()
     {
-        EnemyScene scene = Provoked(BehaveType.Evasive);
+        EnemyScene scene = Spawned(BehaveType.Evasive);
+        EnemyScene.Set(scene.controller, "chanceToReact", 1.0f);
+        scene.controller.PerimeterBreach(scene.playerCollider);
         Assert.False(scene.idle.enabled);
         Assert.True(scene.evasive.enabled);
         Assert.False(scene.aggressive.enabled);

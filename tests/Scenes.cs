@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static EnemyBehaviorController;
@@ -20,7 +19,7 @@ public static class Scenes
 
     public static T Get<T>(object target, string field)
     {
-        return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
+        return (T)EnemyScene.Field(target, field).GetValue(target);
     }
 
     /* A trigger the enemy's perimeter meets, such as a wall or a water edge. */
