@@ -105,6 +105,7 @@ public class EnemyAggressiveScript : MonoBehaviour
             curHealth = maxHealth;
             initHealth = maxHealth;
             initAttack = attackDamage;
+            curAttackDamage = attackDamage;
             initExperience = myExperience;
         }
 

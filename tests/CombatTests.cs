@@ -138,5 +138,6 @@ public class CombatTests
         scene.enemy.SetActive(true);
         scene.aggressive.enabled = true;
         Assert.Equal(100, scene.aggressive.GetCurHealth());
+        Assert.Equal(5, Get<int>(scene.aggressive, "curAttackDamage"));
     }
 }
