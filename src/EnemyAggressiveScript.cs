@@ -271,12 +271,11 @@ public class EnemyAggressiveScript : MonoBehaviour
         if (!dead && !lockedOn && !stunned)
         {
             float dist = Vector3.Distance(playerTransform.position, myTransform.position);
-            float attDist = attackDistance;
 
             // Bands relative to attackDistance d: beyond d+30 returns to idle at once; beyond d+10
             // is far; beyond d+1 medium; beyond d close; otherwise too close. With d = 3 these
             // edges are 33, 13, 4 and 3.
-            if (dist > (attDist + 30))
+            if (dist > (attackDistance + 30))
             {
                 CancelInvoke("ReturnToIdle");
                 ReturnToIdle();
