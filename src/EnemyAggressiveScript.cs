@@ -792,6 +792,6 @@ public class EnemyAggressiveScript : MonoBehaviour
     {
         
         // maxHealth must be nonzero; health below zero gives a negative fraction.
-        return (float)curHealth / (float)maxHealth;
+        return (float)curHealth / maxHealth;
     }
 }
